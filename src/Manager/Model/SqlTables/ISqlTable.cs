@@ -1,0 +1,7 @@
+namespace Manager.Model.SqlTables
+{
+    public interface ISqlTable
+    {
+        int Id { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Linq;
+
+namespace Manager.VewModel
+{
+    public static class Tools
+    {
+        public static string ToCRMPhone(string line)
+        {
+            var numbers = "0123456789";
+            string ln = line.ToCharArray().Where(c => numbers.Contains(c.ToString()))
+                .Aggregate("", (current, c) => current + c);
+
+            if (ln.Length > 10) ln = ln.Substring(ln.Length-10,10);
+
+            return ln.Length <=0 ? "-" : ln;
+        }
+
+        public static void BalloonNotify(string text, int time = 5000)
+        {
+            System.Windows.Forms.NotifyIcon ni = new System.Windows.Forms.NotifyIcon();
+            ni.Icon = System.Drawing.SystemIcons.Information;
+            ni.BalloonTipText = text;
+            ni.Visible = true;
+            ni.ShowBalloonTip(time);
+        }
+    }
+}

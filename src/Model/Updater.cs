@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Configuration;
+using System.Threading.Tasks;
+using System.Windows;
+
+namespace Manager.Model
+{
+    public class Updater
+    {
+        private readonly int _currentVersion;
+        private readonly string _server;
+        public event EventHandler<int> EndLoad;
+        public Updater()
+        {
+            _currentVersion = int.Parse(ConfigurationManager.AppSettings["AppVersion"]);
+            _server = ConfigurationManager.AppSettings["UpdateServer"];
+        }
+
+        public async void CheckNewVersion()
+        {
+            if (await GetCurrentNumberFromServer() > _currentVersion)
+            {
+                if (MessageBox.Show("На сервере имеется обновление для этой программы. Загрузить и установить его?",
+                        "Найдено обновление", MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
+                {
+                    LoadNewVersion();
+                    return;
+                }
+                EndLoad?.Invoke(this, 3);
+                return;
+            }
+            EndLoad?.Invoke(this, 0);
+        }
+
+        private void LoadNewVersion()
+        {
+            Task.Run(() =>
+            {
+                try
+                {
+                    string filename = "master.zip";
+                    string path = "archive/";
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                    var wc = new WebClient();
+                    string remout = _server + path + filename;
+                    wc.DownloadFile(remout, filename);
+                    if (MessageBox.Show(
+                        "Сейчас программа будет закрыта, чтобы продолжить процесс обновления. Потом она будет перезапущена автоматически.\nЛибо вы можете продолжить работу, тогда обновление устанoвится после закрытия программы. Продолжить автоматически?",
+                        "Прeдупреждение", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
+                    {
+                        EndLoad?.Invoke(this, 1);
+                    }
+                    else
+                    {
+                        EndLoad?.Invoke(this, 2);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Возникла ошибка при попытке загрузить обновление: " + ex.Message, "Ошибка",
+                        MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+            });
+        }
+
+        private Task<int> GetCurrentNumberFromServer()
+        {
+            return Task.Run(() =>
+            {
+                const string filename = "version";
+                const string path = "master/";
+                var wc = new WebClient();
+                var remout = _server.Replace("github", "raw.githubusercontent") + path + filename;
+                wc.DownloadFile(remout, filename);
+                int res;
+                if (!int.TryParse(File.ReadAllLines(filename)[0], out res)) return 0;
+                return res;
+            });
+        }
+    }
+}
