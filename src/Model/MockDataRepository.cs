@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Manager.Model
 {
-    public class MockDataRepository : IDataSource
+    public class MockDataRepository
     {
         public List<TableModel> GetTasks()
         {

@@ -57,7 +57,7 @@ namespace Manager.VewModel
             DocTypeText = DocTypes[trailer.Document - 1];
             _currentDocType = trailer.Document;
             DbDoc = DocTypeText;
-            var users = _dataSource.GetUsersForDrivers(new List<int> { trailer.Id});
+            var users = _dataSource.GetUsersForTrailers(new List<int> { trailer.Id});
             UserList = new List<string>();
             foreach (var u in users)
             {

@@ -33,7 +33,7 @@ namespace Manager.View
 		private readonly IDataSource _dataSource;
 		private List<Document> _docs;
 		private string _clientInn;
-		private ClientPotokRequisites _clientRequisites;
+		private ClientQuaratraRequisites _clientRequisites;
 		private List<string> _boxes;
 		private int _selectedBox;
 		private List<DiadocTable> _lisstDocsFull;
@@ -46,7 +46,7 @@ namespace Manager.View
 		private bool _isDelButtonVisible;
 		private string _shortClientName;
 		private string _fullNameAndContact;
-		private ClientPotok _client;
+		private ClientQuaratra _client;
 		private string _plateCar;
 		private string _fullClientName;
 		private string _legalAddress;
@@ -55,7 +55,7 @@ namespace Manager.View
 		private bool _factAddressVisible;
 		private string _bankRequisites;
 		private List<CommentItem> _commentsList;
-		private List<ClientPotokComment> _comments;
+		private List<ClientQuaratraComment> _comments;
 		private bool _showDeletedComments;
 		private bool[] _steps;
 		private string _invoiceNum;
@@ -301,8 +301,8 @@ namespace Manager.View
 			{
 				return;
 			}
-			_clientRequisites = await _dataSource.GetPotokClientRequisites(_clientId);
-			_client = await _dataSource.GetPotokClient(_clientId);
+			_clientRequisites = await _dataSource.GetQuaratraClientRequisites(_clientId);
+			_client = await _dataSource.GetQuaratraClient(_clientId);
 			_clientInn = _clientRequisites.Inn;
 			ShortClientName = _clientRequisites.ShortName;
 			FullNameAndContact = _clientRequisites.Surname + " " +
@@ -344,7 +344,7 @@ namespace Manager.View
 			requisites.Append("\nсчет клиента: ");
 			requisites.Append(_clientRequisites.BankAccaunt);
 			BankRequisites = requisites.ToString();
-			_comments = await _dataSource.GetPotokComment(_clientId);
+			_comments = await _dataSource.GetQuaratraComment(_clientId);
 			var comments = new List<CommentItem>();
 			foreach (var comment in _comments)
 			{
@@ -378,7 +378,7 @@ namespace Manager.View
 			OnPropertyChanged(nameof(DocsScan));
 			var invoice = await _dataSource.GetInvoiceOkep(_clientId);
 			InvoiceNum = invoice?.Number;
-			var con = await _dataSource.GetClientPotokContract(_clientId);
+			var con = await _dataSource.GetClientQuaratraContract(_clientId);
 			ContractNum = con?.Id.ToString();
 		}
 

@@ -1,6 +1,10 @@
 using System;
 
 namespace Manager.Annotations {
+  [AttributeUsage(AttributeTargets.Method)]
+  public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute {
+  }
+
   [Flags]
   public enum ImplicitUseKindFlags {
     Default = Access | Assign | InstantiatedWithFixedConstructorSignature,

@@ -842,6 +842,17 @@ namespace Manager.Model
             });
         }
 
+        public Task<User> GetUserByName(string userName)
+        {
+            return Task.Run(() =>
+            {
+                using (var db = _quaratraServer.OpenDbConnection())
+                {
+                    return db.Select<User>(x => x.UserName == userName).FirstOrDefault();
+                }
+            });
+        }
+
         public Task<CompanyClient> GetCompanyClient(int id)
         {
             return Task.Run(() =>

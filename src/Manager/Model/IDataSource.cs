@@ -71,6 +71,7 @@ namespace Manager.Model {
     Task<int> DeleteUsersTrucks (List<int> list);
     Task<int> DeleteUsersTrailers (List<int> list);
     Task<User> GetUserById (int id);
+    Task<User> GetUserByName (string userName);
 
     #endregion
     Task<CompanyClient> GetCompanyClient (int id);
@@ -83,14 +84,14 @@ namespace Manager.Model {
     Task<int> GetAllAtpCount ();
     Task<List<TableModel>> AtpSearch (SearchConditions search);
 
-    Task<ClientPotokRequisites> GetPotokClientRequisites (int clientId);
-    Task<ClientPotok> GetPotokClient (int clientId);
-    Task<List<ClientPotokComment>> GetPotokComment (int clientId);
-    Task<ClientPotokSteps> GetClientsSteps (int clientId);
+    Task<ClientQuaratraRequisites> GetQuaratraClientRequisites (int clientId);
+    Task<ClientQuaratra> GetQuaratraClient (int clientId);
+    Task<List<ClientQuaratraComment>> GetQuaratraComment (int clientId);
+    Task<ClientQuaratraSteps> GetClientsSteps (int clientId);
     Task<Bitmap> GetScan (int clientId, int documentId);
 
     Task<InvoiceOkep> GetInvoiceOkep (int clientId);
-    Task<ClientPotokContract> GetClientPotokContract (int clientId);
+    Task<ClientQuaratraContract> GetClientQuaratraContract (int clientId);
     Task<ImagesRepository> GetUserPhoto (int driverId, string model);
     Task Update (List<Places> places);
   }

@@ -5,7 +5,7 @@ namespace Manager.VewModel
 {
     public static class Tools
     {
-        public static string ToCRMPhone(string line)
+        public static string ToCRMPhone(this string line)
         {
             var numbers = "0123456789";
             string ln = line.ToCharArray().Where(c => numbers.Contains(c.ToString()))

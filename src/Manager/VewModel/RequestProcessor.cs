@@ -135,7 +135,7 @@ namespace Manager.VewModel
 
         public void EditUnLoadPlace()
         {
-            var ln = new UnloadPlaceEditor(_places.FirstOrDefault(x => x.Id == _request.PlaceUnload));
+            var ln = new LoadPlaceEditor(_places.FirstOrDefault(x => x.Id == _request.PlaceUnload));
 
             if (ln.ShowDialog() != true) return;
 

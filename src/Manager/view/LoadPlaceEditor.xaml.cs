@@ -55,6 +55,8 @@ namespace Manager.View
                             };
 
             DateBegin = DateTime.Now.AddDays(3);
+            StartLoad = new Time();
+            StopLoad = new Time();
             DataContext = this;
             
             Region = place.Region;

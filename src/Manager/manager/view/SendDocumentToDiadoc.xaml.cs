@@ -20,14 +20,14 @@ namespace Manager.View
         private int _docTypeSelected;
         private String _comment;
         private String _agent;
-        private Diadoc _diadoc;
+        private DiadocConnector.Diadoc _diadoc;
         private bool _selectAgents;
         private List<String> _counterAgents;
         private List<OrzanizationInfo> _cAgents;
         private bool _needRecipientSignature;
         private bool _needReceipt;
 
-        public SendDocumentToDiadoc(Diadoc diadoc)
+        public SendDocumentToDiadoc(DiadocConnector.Diadoc diadoc)
         {
             _diadoc = diadoc;
             InitializeComponent();
