@@ -20,6 +20,7 @@ namespace Manager.Model
         private readonly OrmLiteConnectionFactory _quaratraServer;
         private OrmLiteConnectionFactory _quaratraCrm;
         private List<Cultures> _cultureses;
+        private readonly Task _culturesLoading;
 
         public DataRepository()
         {
@@ -30,7 +31,7 @@ namespace Manager.Model
             connectionString = ConfigurationManager.ConnectionStrings["QuaratraCrm"].ConnectionString;
             _quaratraCrm = new OrmLiteConnectionFactory(connectionString, new MySqlDialectProvider());
 
-            Task.Run(() =>
+            _culturesLoading = Task.Run(() =>
             {
                 using (var db = _quaratraServer.OpenDbConnection())
                 {
@@ -94,6 +95,7 @@ namespace Manager.Model
                     return result;
                 }
 
+                _culturesLoading.Wait();
                 var ids = list.Select(x => x.PlaceLoad).ToList();
                 ids.AddRange(list.Select(x => x.PlaceUnload).ToList());
                 var places = GetPlacesByIds(ids);
