@@ -169,23 +169,9 @@ namespace GMap.NET.WindowsPresentation
             var zoom = Math.Max(_minZoom, Math.Min(_maxZoom, Math.Round(_zoom) + Math.Sign(e.Delta)));
             if (zoom == _zoom)
                 return;
-            var mouse = e.GetPosition(this);
-            var underMouse = ToLatLng(mouse);
-            switch (MouseWheelZoomType)
-            {
-                case MouseWheelZoomType.MousePositionAndCenter:
-                    _position = underMouse;
-                    Zoom = zoom;
-                    break;
-                case MouseWheelZoomType.MousePositionWithoutCenter:
-                    _zoom = zoom;
-                    Position = ToLatLng(Centre + (ToLocal(underMouse) - mouse));
-                    OnMapZoomChanged?.Invoke();
-                    break;
-                default:
-                    Zoom = zoom;
-                    break;
-            }
+            // The point under the mouse becomes the centre (the MousePositionAndCenter the windows set).
+            _position = ToLatLng(e.GetPosition(this));
+            Zoom = zoom;
             e.Handled = true;
         }
 

@@ -5,20 +5,14 @@ namespace GMap.NET
     /// <summary>Where map tiles would come from; the stand-in loads no tiles.</summary>
     public enum AccessMode
     {
-        ServerOnly,
-        ServerAndCache,
-        CacheOnly
+        ServerAndCache
     }
 
     /// <summary>How the mouse wheel zooms the map control.</summary>
     public enum MouseWheelZoomType
     {
         /// <summary>Zoom at the point under the mouse and bring that point to the centre.</summary>
-        MousePositionAndCenter,
-        /// <summary>Zoom keeping the point under the mouse where it is.</summary>
-        MousePositionWithoutCenter,
-        /// <summary>Zoom around the centre of the view.</summary>
-        ViewCenter
+        MousePositionAndCenter
     }
 
     /// <summary>The process-wide map settings.</summary>

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using ServiceStack.DataAnnotations;
 using ServiceStack.OrmLite.MySql;
 
@@ -36,42 +35,13 @@ namespace ServiceStack.OrmLite
 
         internal static object ToParamValue(object value)
         {
-            if (value == null)
-            {
-                return DBNull.Value;
-            }
-
-            var type = value.GetType();
-            return type.IsEnum ? Convert.ChangeType(value, Enum.GetUnderlyingType(type)) : value;
+            return value ?? DBNull.Value;
         }
 
         internal static object ConvertTo(object value, Type type)
         {
-            var target = Nullable.GetUnderlyingType(type) ?? type;
-            if (target.IsInstanceOfType(value))
-            {
-                return value;
-            }
-
-            if (target == typeof(string))
-            {
-                var bytes = value as byte[];
-                return bytes != null ? Encoding.UTF8.GetString(bytes) : Convert.ToString(value, CultureInfo.InvariantCulture);
-            }
-
-            if (target == typeof(bool))
-            {
-                // TINYINT(1) arrives as bool already; BIT(1) as ulong, other integers as numbers.
-                var s = value as string;
-                return s != null ? s == "1" || bool.TryParse(s, out var b) && b : Convert.ToDecimal(value) != 0;
-            }
-
-            if (target.IsEnum)
-            {
-                return Enum.ToObject(target, Convert.ChangeType(value, Enum.GetUnderlyingType(target), CultureInfo.InvariantCulture));
-            }
-
-            return Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
+            // TINYINT(1) arrives as bool, TINYINT as sbyte, LAST_INSERT_ID() as ulong: the rest is a plain conversion.
+            return type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
     }
 

@@ -22,12 +22,9 @@ namespace ServiceStack.OrmLite
             }
 
             ConnectionString = builder.ConnectionString;
-            DialectProvider = dialectProvider;
         }
 
         public string ConnectionString { get; }
-
-        public IOrmLiteDialectProvider DialectProvider { get; }
 
         /// <summary>An open MySqlConnection; the caller disposes it.</summary>
         public IDbConnection OpenDbConnection()
