@@ -118,7 +118,11 @@ namespace Manager.VewModel
         {
             LoadingPhoto = true;
             var d = await _dataBase.GetUserPhoto(driver, "adriver");
-            if (d == null) return;
+            if (d == null)
+            {
+                LoadingPhoto = false;
+                return;
+            }
             if (_photoRepository == null) 
             {
                 _photoRepository = new PhotoRepository(ConfigurationManager.AppSettings["PhotoServer"]);

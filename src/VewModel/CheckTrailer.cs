@@ -71,7 +71,11 @@ namespace Manager.VewModel
         {
             LoadingPhoto = true;
             var d = await _dataSource.GetUserPhoto(trailerId, "atrailer");
-            if (d == null) return;
+            if (d == null)
+            {
+                LoadingPhoto = false;
+                return;
+            }
             var rep = new PhotoRepository(ConfigurationManager.AppSettings["PhotoServer"]);
             rep.EndLoadPhoto += EndLoadPhoto;
             rep.LoadDriverPhoto(d.Id);

@@ -743,6 +743,7 @@ namespace Manager.View
 		/// </summary>
 		private void ShowCommentCheckChange(object sender, RoutedEventArgs e)
 		{
+			LoadPasport();
 		}
 
 		/// <summary>

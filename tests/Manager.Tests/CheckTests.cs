@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Manager.Model.SqlTables;
 using Manager.VewModel;
@@ -49,6 +50,7 @@ namespace Manager.Tests
             Assert.Equal("Показано 1 из 2", check.ShowInfo);
             Assert.Equal("Водительское удостоверение", check.DocTypeText);
             Assert.True(check.SurnameEqual && check.NameEqual && check.MiddleNameEqual && check.Phone1Equal);
+            Assert.True(SpinWait.SpinUntil(() => !check.LoadingPhoto, 10000));
 
             check.ListToRight();
             Assert.Equal("Павел", check.DbName);

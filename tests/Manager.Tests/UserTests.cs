@@ -105,6 +105,7 @@ namespace Manager.Tests
             await main.SelectTrips(false);
 
             var trip = Assert.Single(main.TripsTableData);
+            Assert.Equal(1, trip.Index);
             Assert.Equal("Водитель Один", trip.Column2);
             Assert.Equal("А123ВС93", trip.Column3);
             Assert.Equal("3", trip.Column4);

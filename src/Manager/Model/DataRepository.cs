@@ -983,6 +983,7 @@ namespace Manager.Model
             {
                 list.Add(new TableModel()
                 {
+                    Index = trip.UserId,
                     Column2 = users.FirstOrDefault(x => x.Id == trip.UserId)?.FullName,
                     Column3 = trucks.FirstOrDefault(x => x.Id == trip.TruckId)?.Plate,
                     Column4 = trip.StepId.ToString()

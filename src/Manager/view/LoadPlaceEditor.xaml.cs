@@ -280,6 +280,7 @@ namespace Manager.View
             Place.Latitude = (decimal) LoadPosition.Lat;
             Place.Longitude = (decimal) LoadPosition.Lng;
             Place.Region = Region;
+            Place.NearestTown = Town;
             DialogResult = true;
             Close();
         }

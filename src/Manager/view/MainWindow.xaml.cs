@@ -297,6 +297,12 @@ namespace Manager.View
             _main.LoadAtp(false);
         }
 
+        private void PageStepChangedAtp(object sender, RoutedEventArgs e)
+        {
+            _main.CurrentStepAtp = 0;
+            _main.LoadAtp(false);
+        }
+
         private void PhoneSettings(object sender, RoutedEventArgs e)
         {
             var sp = new SoftPhoneProperty(App.SfPhone);
