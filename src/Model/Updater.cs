@@ -20,7 +20,19 @@ namespace Manager.Model
 
         public async void CheckNewVersion()
         {
-            if (await GetCurrentNumberFromServer() > _currentVersion)
+            int serverVersion;
+            try
+            {
+                serverVersion = await GetCurrentNumberFromServer();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Возникла ошибка при попытке проверить обновление: " + ex.Message, "Ошибка",
+                    MessageBoxButton.OK, MessageBoxImage.Error);
+                EndLoad?.Invoke(this, 3);
+                return;
+            }
+            if (serverVersion > _currentVersion)
             {
                 if (MessageBox.Show("На сервере имеется обновление для этой программы. Загрузить и установить его?",
                         "Найдено обновление", MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
@@ -43,9 +55,11 @@ namespace Manager.Model
                     string filename = "master.zip";
                     string path = "archive/";
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                    var wc = new WebClient();
-                    string remout = _server + path + filename;
-                    wc.DownloadFile(remout, filename);
+                    using (var wc = new WebClient())
+                    {
+                        string remout = _server + path + filename;
+                        wc.DownloadFile(remout, filename);
+                    }
                     if (MessageBox.Show(
                         "Сейчас программа будет закрыта, чтобы продолжить процесс обновления. Потом она будет перезапущена автоматически.\nЛибо вы можете продолжить работу, тогда обновление устанoвится после закрытия программы. Продолжить автоматически?",
                         "Прeдупреждение", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
@@ -61,6 +75,7 @@ namespace Manager.Model
                 {
                     MessageBox.Show("Возникла ошибка при попытке загрузить обновление: " + ex.Message, "Ошибка",
                         MessageBoxButton.OK, MessageBoxImage.Error);
+                    EndLoad?.Invoke(this, 3);
                 }
             });
         }
@@ -71,9 +86,11 @@ namespace Manager.Model
             {
                 const string filename = "version";
                 const string path = "master/";
-                var wc = new WebClient();
-                var remout = _server.Replace("github", "raw.githubusercontent") + path + filename;
-                wc.DownloadFile(remout, filename);
+                using (var wc = new WebClient())
+                {
+                    var remout = _server.Replace("github", "raw.githubusercontent") + path + filename;
+                    wc.DownloadFile(remout, filename);
+                }
                 int res;
                 if (!int.TryParse(File.ReadAllLines(filename)[0], out res)) return 0;
                 return res;

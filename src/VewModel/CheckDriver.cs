@@ -117,7 +117,7 @@ namespace Manager.VewModel
         private async void LoadPhotoToForm(int driver)
         {
             LoadingPhoto = true;
-            var d = await _dataBase.GetUserPhoto(driver, "adriver");
+            var d = await _dataBase.GetUserPhoto(driver, "adriver").ContinueWith(t => t.IsFaulted ? null : t.Result);
             if (d == null)
             {
                 LoadingPhoto = false;
@@ -576,6 +576,7 @@ namespace Manager.VewModel
             _driver.UpdateDate = DateTime.Now;
             _dataBase.Update(_driver);
             MessageBox.Show(_driver.IsWait ? "Водитель добавлен в список отложенных" : "Водитель перемещен в общий список на проверку", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            ButtonText = _driver.IsWait ? "Отмена ожидания" : "Отложить проверку";
             _driverInput = new AccreditationDriver(_driver);
         }
 

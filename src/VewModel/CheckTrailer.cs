@@ -70,7 +70,7 @@ namespace Manager.VewModel
         private async void LoadPhoto(int trailerId)
         {
             LoadingPhoto = true;
-            var d = await _dataSource.GetUserPhoto(trailerId, "atrailer");
+            var d = await _dataSource.GetUserPhoto(trailerId, "atrailer").ContinueWith(t => t.IsFaulted ? null : t.Result);
             if (d == null)
             {
                 LoadingPhoto = false;

@@ -86,6 +86,17 @@ namespace Manager.Tests
             var check = new CheckTrailer(new AccreditationTrailer { Id = 5, Plate = "АН733123", Document = 1 });
 
             Assert.Equal(new[] { "Прицепщик trailerOwner" }, check.UserList);
+
+            Db.Server("RENAME TABLE images_repository TO images_off");
+            try
+            {
+                var photoLookupFails = new CheckTrailer(new AccreditationTrailer { Id = 5, Plate = "АН733123", Document = 1 });
+                Assert.True(SpinWait.SpinUntil(() => !photoLookupFails.LoadingPhoto, 10000));
+            }
+            finally
+            {
+                Db.Server("RENAME TABLE images_off TO images_repository");
+            }
         }
 
         [Fact]

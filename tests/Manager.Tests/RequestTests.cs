@@ -46,7 +46,7 @@ namespace Manager.Tests
                 if (e.PropertyName == nameof(RequestProcessor.ShippingDay)) loaded.TrySetResult(true);
             };
 
-            processor.Load();
+            await processor.Load();
             await Db.Within(loaded.Task);
 
             Assert.Equal("Порт", processor.LoadPlaceName);

@@ -538,11 +538,8 @@ namespace Manager.Model
                 using (var db = _quaratraServer.OpenDbConnection())
                 {
                     var query = db.From<AccreditationDriver>();
-                    query.Or(x => x.Name == search.Text);
-                    query.Or(x => x.Surname == search.Text);
-                    query.Or(x => x.MiddleName == search.Text);
-                    query.Or(x => x.Phone1 == search.Text);
-                    query.Or(x => x.Phone2 == search.Text);
+                    query.Or(x => x.Name == search.Text || x.Surname == search.Text || x.MiddleName == search.Text ||
+                                  x.Phone1 == search.Text || x.Phone2 == search.Text);
                     query.And(x => x.IsDeleted == search.IsDeleted);
 
                     var list = db.Select(query);
@@ -1093,10 +1090,7 @@ namespace Manager.Model
 
                     if (img != null)
                     {
-                        using (var stream = new MemoryStream(img.Content))
-                        {
-                            result = new Bitmap(stream);
-                        }
+                        result = new Bitmap(new MemoryStream(img.Content));
                     }
                 }
 

@@ -21,6 +21,8 @@ namespace Manager.VewModel
             System.Windows.Forms.NotifyIcon ni = new System.Windows.Forms.NotifyIcon();
             ni.Icon = System.Drawing.SystemIcons.Information;
             ni.BalloonTipText = text;
+            ni.BalloonTipClosed += (sender, e) => ni.Dispose();
+            ni.BalloonTipClicked += (sender, e) => ni.Dispose();
             ni.Visible = true;
             ni.ShowBalloonTip(time);
         }

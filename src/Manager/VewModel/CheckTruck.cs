@@ -98,7 +98,7 @@ namespace Manager.VewModel
         private async void LoadPhotoToForm(int truckId)
         {
             LoadingPhoto = true;
-            var photo = await _dataSource.GetUserPhoto(truckId, "atruck");
+            var photo = await _dataSource.GetUserPhoto(truckId, "atruck").ContinueWith(t => t.IsFaulted ? null : t.Result);
             if (photo == null)
             {
                 LoadingPhoto = false;
@@ -145,6 +145,7 @@ namespace Manager.VewModel
             _dataSource.Update(_truck);
             MessageBox.Show(_truck.IsWait ? "Водитель добавлен в список отложенных" : "Водитель перемещен в общий список на проверку",
                 "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            ButtonText = _truck.IsWait ? "Отмена ожидания" : "Отложить проверку";
             _truckInput = new AccreditationTruck(_truck);
         }
 

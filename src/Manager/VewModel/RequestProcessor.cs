@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Windows;
 using GMap.NET;
 using Manager.Annotations;
@@ -29,7 +30,7 @@ namespace Manager.VewModel
             RequestNum = num;
         }
 
-        public async void Load()
+        public async Task Load()
         {
             _request = (await _dataSource.GetRequest(RequestNum));
             var a = new List<int>() { _request.PlaceLoad, _request.PlaceUnload };
@@ -115,7 +116,7 @@ namespace Manager.VewModel
             PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
 
-        public async void Save()
+        public async Task Save()
         {
             await _dataSource.Update(_places);
             MessageBox.Show("Изменения сохранены",

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ServiceStack.DataAnnotations;
 
 namespace Manager.Model.SqlTables
@@ -22,6 +23,7 @@ namespace Manager.Model.SqlTables
             UpdateDate = u.UpdateDate;
             FullName = u.FullName;
             Email = u.Email;
+            Binding = u.Binding?.ToList();
         }
 
         [Alias("id")]
@@ -50,7 +52,7 @@ namespace Manager.Model.SqlTables
         {
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
-            return Id == other.Id && string.Equals(UserName, other.UserName) && Role == other.Role && CompanyId == other.CompanyId && string.Equals(Password, other.Password) && CreateDate == other.CreateDate && UpdateDate == other.UpdateDate && string.Equals(FullName, other.FullName) && string.Equals(Email, other.Email) && Equals(Binding, other.Binding);
+            return Id == other.Id && string.Equals(UserName, other.UserName) && Role == other.Role && CompanyId == other.CompanyId && string.Equals(Password, other.Password) && CreateDate == other.CreateDate && UpdateDate == other.UpdateDate && string.Equals(FullName, other.FullName) && string.Equals(Email, other.Email) && (Binding == other.Binding || Binding != null && other.Binding != null && Binding.SequenceEqual(other.Binding));
         }
 
         public override bool Equals(object obj)
@@ -74,7 +76,7 @@ namespace Manager.Model.SqlTables
                 hashCode = (hashCode*397) ^ UpdateDate;
                 hashCode = (hashCode*397) ^ (FullName != null ? FullName.GetHashCode() : 0);
                 hashCode = (hashCode*397) ^ (Email != null ? Email.GetHashCode() : 0);
-                hashCode = (hashCode*397) ^ (Binding != null ? Binding.GetHashCode() : 0);
+                hashCode = (hashCode*397) ^ (Binding != null ? Binding.Count : 0);
                 return hashCode;
             }
         }
