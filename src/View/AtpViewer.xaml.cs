@@ -269,6 +269,7 @@ namespace Manager.View
 			string className = "Any." + DocumentClass.GetClass(SelectedBox);
 			if (_organizations == null)
 			{
+				LoadBox = false;
 				return;
 			}
 			var boxId = _organizations.FirstOrDefault(x => x.Inn == _clientInn)?.BoxId;
@@ -694,7 +695,7 @@ namespace Manager.View
 		/// <summary>
 		/// Событие нажатия на строку документа
 		/// </summary>
-		private void ClickDocument(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		private async void ClickDocument(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
 			DiadocTable diad = (DiadocTable) (sender as ListBox).SelectedItem;
 			if (diad == null)
@@ -702,9 +703,11 @@ namespace Manager.View
 				return;
 			}
 			var res = _diadoc.LoadContent(_docs[diad.Index]);
-			File.WriteAllBytes(_docs[diad.Index].FileName, res);
-			System.Diagnostics.Process.Start(_docs[diad.Index].FileName)?.WaitForExit();
-			File.Delete(_docs[diad.Index].FileName);
+			var fileName = Path.Combine(Path.GetTempPath(), Path.GetFileName(_docs[diad.Index].FileName));
+			File.WriteAllBytes(fileName, res);
+			var process = System.Diagnostics.Process.Start(fileName);
+			await Task.Run(() => process?.WaitForExit());
+			File.Delete(fileName);
 		}
 
 		/// <summary>

@@ -87,7 +87,7 @@ namespace Manager.View
         private void License_OnMouseWheel(object sender, MouseWheelEventArgs e)
         {
             var d = e.Delta;
-            License.Height += d;
+            License.Height = System.Math.Max(0, License.Height + d);
         }
 
         private void ClickPhoto(object sender, MouseButtonEventArgs e)

@@ -29,7 +29,7 @@ namespace Manager.View
         private void Delete(object sender, RoutedEventArgs e)
         {
             _checkTrailer.Delete();
-           
+            DialogResult = true;
         }
 
         private void SelectNewDocumentType(object sender, SelectionChangedEventArgs e)

@@ -29,7 +29,7 @@ namespace Manager.View
         private void Delete(object sender, RoutedEventArgs e)
         {
             _checkTruck.Delete();
-            
+            DialogResult = true;
         }
 
         private void SelectTrailerType(object sender, SelectionChangedEventArgs e)

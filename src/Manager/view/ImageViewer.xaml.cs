@@ -28,7 +28,7 @@ namespace Manager.View
             var data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),
                                        System.Drawing.Imaging.ImageLockMode.ReadOnly, bitmap.PixelFormat);
             var bitmapSource = BitmapSource.Create(
-                data.Width, data.Height, 96, 96, System.Windows.Media.PixelFormats.Bgr32, null,
+                data.Width, data.Height, 96, 96, System.Windows.Media.PixelFormats.Bgra32, null,
                 data.Scan0, data.Stride * data.Height, data.Stride);
             bitmap.UnlockBits(data);
 

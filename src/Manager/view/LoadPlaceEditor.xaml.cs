@@ -344,7 +344,8 @@ namespace Manager.View
                     _loadPos = Map.FromLatLngToLocal(LoadPosition);
                 };
 
-            var i = new System.Drawing.Bitmap(Properties.Resources.marker);
+            var marker = Properties.Resources.marker;
+            var i = new System.Drawing.Bitmap(marker);
             _loadMarker = new Image
                 {
                     Source = Converters.RatingConverter.ConvertBitmapToSourse(i),
@@ -352,6 +353,8 @@ namespace Manager.View
                     Height = 30,
                     Margin = new Thickness(-10, -30, 0, 0)
                 };
+            i.Dispose();
+            marker.Dispose();
             _loadMarker.MouseDown += (object obj, MouseButtonEventArgs args) =>
                 {
                     _loadMarkerPress = true;

@@ -19,6 +19,7 @@ namespace Manager.View
         private bool _isShowEvents;
         private bool _isShowRequests;
         private bool _isShowAtp;
+        private bool _isShowTrucks;
 
         #region Init
         public MainWindow()
@@ -132,7 +133,8 @@ namespace Manager.View
 
         private void SelectTrucks(object sender, MouseButtonEventArgs e)
         {
-            _isShowTasks = true;
+            if (_isShowTrucks) return;
+            _isShowTrucks = true;
             _main.LoadTrucks();
         }
 

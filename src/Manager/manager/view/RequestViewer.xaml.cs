@@ -24,9 +24,12 @@ namespace Manager.View
             DataContext = _processor;
             _processor.PropertyChanged += ProcessorOnPropertyChanged;
             _funcDictionary = new Dictionary<string, PropertyValue>{{"LoadPosition", SetLoadPosition},{"UnloadPosition",SetUnloadPosition}};
-            var image = new System.Drawing.Bitmap(Properties.Resources.marker);
+            var marker = Properties.Resources.marker;
+            var image = new System.Drawing.Bitmap(marker);
             _unloadMarker = new Image{Source=RatingConverter.ConvertBitmapToSourse(image),Width = 20,Height = 30,Margin = new Thickness(-10,-30,0,0)};
             _loadMarker = new Image { Source = RatingConverter.ConvertBitmapToSourse(image), Width = 20, Height = 30, Margin = new Thickness(-10, -30, 0, 0) };
+            image.Dispose();
+            marker.Dispose();
         }
         private void ProcessorOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs propertyChangedEventArgs)
         {
@@ -57,9 +60,17 @@ namespace Manager.View
             Close();
         }
 
-        private void RequestViewerLoaded(object sender, RoutedEventArgs e)
+        private async void RequestViewerLoaded(object sender, RoutedEventArgs e)
         {
-            _processor.Load();
+            try
+            {
+                await _processor.Load();
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show("Получена ошибка при попытке загрузить заявку:\n" + ex.Message, "Не получилось...", MessageBoxButton.OK, MessageBoxImage.Error);
+                Close();
+            }
         }
 
         private void MapViewLoaded(object sender, RoutedEventArgs e)
@@ -88,10 +99,17 @@ namespace Manager.View
             MapUnload.Position = new PointLatLng(45.0, 37.46);
         }
 
-        private void SaveClick(object sender, RoutedEventArgs e)
+        private async void SaveClick(object sender, RoutedEventArgs e)
         {
-            _processor.Save();
-            Close();
+            try
+            {
+                await _processor.Save();
+                Close();
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show("Получена ошибка при попытке сохранить изменения:\n" + ex.Message, "Не получилось...", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void OpenLoadEditor(object sender, RoutedEventArgs e)

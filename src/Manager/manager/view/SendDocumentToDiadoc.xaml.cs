@@ -38,8 +38,15 @@ namespace Manager.View
             DocTypeSelected = 6;
             Task.Run(() =>
             {
-                _cAgents = _diadoc.MyCounterAgents();
-                CounterAgents=  _cAgents.Select(x=>x.Name).ToList();
+                try
+                {
+                    _cAgents = _diadoc.MyCounterAgents();
+                    CounterAgents=  _cAgents.Select(x=>x.Name).ToList();
+                }
+                catch (Exception ex)
+                {
+                    Dispatcher.Invoke(() => MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error));
+                }
             });
         }
 
@@ -150,7 +157,7 @@ namespace Manager.View
         private void SelectAgentInList(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             SelectAgents = false;
-            Agent = (sender as ListBox)?.SelectedItems[0].ToString();
+            Agent = (sender as ListBox)?.SelectedItem?.ToString() ?? Agent;
         }
 
         private void CloseAgents(object sender, RoutedEventArgs e)

@@ -121,6 +121,7 @@ namespace Manager.View
             if (_softPhone!=null)
             {
                 _softPhone.NewLineState -= SoftPhoneOnNewLineState;
+                _softPhone.Close();
             }
         }
     }
