@@ -19,7 +19,7 @@ namespace Manager.Model
     {
         private readonly OrmLiteConnectionFactory _quaratraServer;
         private OrmLiteConnectionFactory _quaratraCrm;
-        private List<Cultures> _cultureses;
+        private List<Cultures> _cultures;
         private readonly Task _culturesLoading;
 
         public DataRepository()
@@ -35,7 +35,7 @@ namespace Manager.Model
             {
                 using (var db = _quaratraServer.OpenDbConnection())
                 {
-                    _cultureses = db.Select<Cultures>();
+                    _cultures = db.Select<Cultures>();
                 }
             });
         }
@@ -124,7 +124,7 @@ namespace Manager.Model
                     sb.Append("\n");
                     sb.Append(places.FirstOrDefault(x => x.Id == request.PlaceUnload)?.Name);
                     sb.Append("\n");
-                    sb.Append(_cultureses.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
+                    sb.Append(_cultures.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
                     model.Column2 = sb.ToString();
 
                     sb = new StringBuilder();
@@ -158,7 +158,7 @@ namespace Manager.Model
                     sb.Append("\n");
                     sb.Append(places.FirstOrDefault(x => x.Id == request.PlaceUnload)?.Name);
                     sb.Append("\n");
-                    sb.Append(_cultureses.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
+                    sb.Append(_cultures.FirstOrDefault(x => x.Id == request.CultureId)?.Name);
                     model.Column2 = sb.ToString();
 
                     sb = new StringBuilder();
@@ -191,9 +191,7 @@ namespace Manager.Model
                     query.Or(x => x.Id == pId);
                 }
 
-                var places = db.Select(query);
-
-                return places;
+                return db.Select(query);
             }
         }
 
@@ -210,9 +208,7 @@ namespace Manager.Model
                     query.Or(x => x.Id == id);
                 }
 
-                var places = db.Select(query);
-
-                return places;
+                return db.Select(query);
             }
         }
 
@@ -228,9 +224,7 @@ namespace Manager.Model
                     query.Or(x => x.Id == id);
                 }
 
-                var places = db.Select(query);
-
-                return places;
+                return db.Select(query);
             }
         }
 
@@ -606,9 +600,7 @@ namespace Manager.Model
         {
             return Task.Run(() =>
             {
-                var result = GetPlacesByIds(pos);
-
-                return result;
+                return GetPlacesByIds(pos);
             });
         }
 
@@ -910,7 +902,6 @@ namespace Manager.Model
 
                     var query = db.From<CompanyClient>();
                     query.Or(x => x.Name.Contains(search.Text));
-                    query.Or(x => x.Name.Contains(search.Text));
                     query.Or(x => x.LegalAddress.Contains(search.Text));
                     query.Or(x => x.Inn == search.Text);
                     query.Or(x => x.Ogrn == search.Text);
@@ -918,13 +909,13 @@ namespace Manager.Model
                     var ids = db.Select(query).Select(x => x.Id);
                     if (ids.Any())
                     {
-                        var query1 = db.From<User>();
+                        var userQuery = db.From<User>();
                         foreach (var comp in ids)
                         {
-                            query1.Or(x => x.CompanyId == comp);
+                            userQuery.Or(x => x.CompanyId == comp);
                         }
 
-                        users = db.Select(query1);
+                        users = db.Select(userQuery);
                         list.AddRange(users);
                     }
                 }
@@ -945,16 +936,15 @@ namespace Manager.Model
             {
                 using (var db = _quaratraServer.OpenDbConnection())
                 {
-                    var sq = db.Select<UserCurrentWork>(q => q.Status == status);
-                    return TripsToTable(sq, db);
+                    var trips = db.Select<UserCurrentWork>(q => q.Status == status);
+                    return TripsToTable(trips, db);
                 }
             });
         }
 
         private static List<TableModel> TripsToTable(IReadOnlyCollection<UserCurrentWork> trips, IDbConnection db)
         {
-            var list = new List<TableModel>()
-                ;
+            var list = new List<TableModel>();
             if (trips.Count == 0)
             {
                 return list;
@@ -1020,13 +1010,13 @@ namespace Manager.Model
                     var ids = db.Select(query).Select(x => x.ClientId);
                     if (ids.Any())
                     {
-                        var query1 = db.From<ClientQuaratra>();
+                        var clientQuery = db.From<ClientQuaratra>();
                         foreach (var cl in ids)
                         {
-                            query1.Or(x => x.Id == cl);
+                            clientQuery.Or(x => x.Id == cl);
                         }
 
-                        list.AddRange(db.Select(query1));
+                        list.AddRange(db.Select(clientQuery));
                     }
 
                 }

@@ -57,8 +57,8 @@ namespace Manager.Model
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                     using (var wc = new WebClient())
                     {
-                        string remout = _server + path + filename;
-                        wc.DownloadFile(remout, filename);
+                        string remote = _server + path + filename;
+                        wc.DownloadFile(remote, filename);
                     }
                     if (MessageBox.Show(
                         "Сейчас программа будет закрыта, чтобы продолжить процесс обновления. Потом она будет перезапущена автоматически.\nЛибо вы можете продолжить работу, тогда обновление устанoвится после закрытия программы. Продолжить автоматически?",
@@ -88,8 +88,8 @@ namespace Manager.Model
                 const string path = "master/";
                 using (var wc = new WebClient())
                 {
-                    var remout = _server.Replace("github", "raw.githubusercontent") + path + filename;
-                    wc.DownloadFile(remout, filename);
+                    var remote = _server.Replace("github", "raw.githubusercontent") + path + filename;
+                    wc.DownloadFile(remote, filename);
                 }
                 int res;
                 if (!int.TryParse(File.ReadAllLines(filename)[0], out res)) return 0;

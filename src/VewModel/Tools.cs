@@ -8,12 +8,12 @@ namespace Manager.VewModel
         public static string ToCRMPhone(this string line)
         {
             var numbers = "0123456789";
-            string ln = line.ToCharArray().Where(c => numbers.Contains(c.ToString()))
+            string digits = line.ToCharArray().Where(c => numbers.Contains(c.ToString()))
                 .Aggregate("", (current, c) => current + c);
 
-            if (ln.Length > 10) ln = ln.Substring(ln.Length-10,10);
+            if (digits.Length > 10) digits = digits.Substring(digits.Length-10,10);
 
-            return ln.Length <=0 ? "-" : ln;
+            return digits.Length <=0 ? "-" : digits;
         }
 
         public static void BalloonNotify(string text, int time = 5000)

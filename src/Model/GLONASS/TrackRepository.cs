@@ -37,14 +37,14 @@ namespace Manager.Model
                     if (dEnd == dBegin) dEnd = dEnd.AddDays(+1);
                 }
 
-                var tresult = HttpJson.Get<TrackInfo>(string.Format("http://track-api.example/api/smarttrack?request=abouttrack&serial={0}&dateBegin={1}&dateEnd={2}", device, dBegin, dEnd));
-                if (tresult == null || tresult.Locations.Count == 0)
+                var track = HttpJson.Get<TrackInfo>(string.Format("http://track-api.example/api/smarttrack?request=abouttrack&serial={0}&dateBegin={1}&dateEnd={2}", device, dBegin, dEnd));
+                if (track == null || track.Locations.Count == 0)
                 {
                     MessageBox.Show("Маршрут за этот период не найден", "Не получилось...", MessageBoxButton.OK, MessageBoxImage.Error);
                     return null;
                 }
 
-                return tresult;
+                return track;
             }
             catch (Exception ex)
             {

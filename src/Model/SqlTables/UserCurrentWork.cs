@@ -37,7 +37,7 @@ namespace Manager.Model.SqlTables
         [Alias("ttn")]
         public string Ttn { get; set; }
         [Alias("ttn_date")]
-        public DateTime TtnTtn { get; set; }
+        public DateTime TtnDate { get; set; }
         [Alias("ttn_is_return")]
         public int TtnIsReturn { get; set; }
         [Alias("culture_id")]
