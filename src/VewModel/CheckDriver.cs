@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
 using System.Drawing;
@@ -31,8 +32,8 @@ namespace Manager.VewModel
         private string _docNum;
         
         private readonly IDataSource _dataBase;
-        private System.Collections.Generic.List<string> _userList;
-        private System.Collections.Generic.List<string> _documentTypes;
+        private List<string> _userList;
+        private List<string> _documentTypes;
         private string _docTypeText;
         private int _currentDocType;
         private bool _isDel;
@@ -44,7 +45,7 @@ namespace Manager.VewModel
         private int _fromDbCount;
         private bool _listDb;
         private bool _listEnable;
-        private readonly System.Collections.Generic.List<DriverAccreditation> _accrDrivers;
+        private readonly List<DriverAccreditation> _accrDrivers;
         private int _listIndex;
         private bool _toLeftEnbl;
         private bool _toRightEnbl;
@@ -74,16 +75,16 @@ namespace Manager.VewModel
             DocTypeText = DocumentTypes[driver.Document -1];
             _currentDocType = driver.Document;
             ButtonText = driver.IsWait ? "Отмена ожидания" : "Отложить проверку";
-            var users = _dataBase.GetUsersForDrivers(new System.Collections.Generic.List<int> { driver.Id });
-            UserList = new System.Collections.Generic.List<string>();
+            var users = _dataBase.GetUsersForDrivers(new List<int> { driver.Id });
+            UserList = new List<string>();
             foreach (var u in users)
             {
                 UserList.Add(u.FullName + " " + u.UserName);
             }
             IsDel = driver.IsDeleted;
-            var rep = new AccreditationRepository();
-            var drivers = rep.FindDriversByPhone(driver.Phone1);
-            drivers.AddRange(rep.FindDriversBySurname(driver.Surname));
+            var repository = new AccreditationRepository();
+            var drivers = repository.FindDriversByPhone(driver.Phone1);
+            drivers.AddRange(repository.FindDriversBySurname(driver.Surname));
             _accrDrivers = drivers.Distinct().ToList(); 
             FromDbCount = _accrDrivers.Count;
             if (FromDbCount > 0)
@@ -114,11 +115,11 @@ namespace Manager.VewModel
             Photo = bitmap;
         }
 
-        private async void LoadPhotoToForm(int driver)
+        private async void LoadPhotoToForm(int driverId)
         {
             LoadingPhoto = true;
-            var d = await _dataBase.GetUserPhoto(driver, "adriver").ContinueWith(t => t.IsFaulted ? null : t.Result);
-            if (d == null)
+            var photo = await _dataBase.GetUserPhoto(driverId, "adriver").ContinueWith(t => t.IsFaulted ? null : t.Result);
+            if (photo == null)
             {
                 LoadingPhoto = false;
                 return;
@@ -128,7 +129,7 @@ namespace Manager.VewModel
                 _photoRepository = new PhotoRepository(ConfigurationManager.AppSettings["PhotoServer"]);
                 _photoRepository.EndLoadPhoto += EndLoadPhoto;
             }
-            _photoRepository.LoadDriverPhoto(d.Id);
+            _photoRepository.LoadDriverPhoto(photo.Id);
         }
 
         public bool LoadingPhoto
@@ -175,22 +176,22 @@ namespace Manager.VewModel
 
         void LoadPhoto()
         {
-            var driverFace = new PhotoParam
+            var photo = new PhotoParam
             {
                 Name = _accrDrivers[_listIndex].PhotoFile,
                 Date = _accrDrivers[_listIndex].CreationDate,
                 Type = PhotoFolders.Driver,
                 Target = PhotoType.Driver
             };
-            DriverFace = _photoRepository.LoadPhoto(driverFace);
-            driverFace = new PhotoParam
+            DriverFace = _photoRepository.LoadPhoto(photo);
+            photo = new PhotoParam
             {
                 Name = _accrDrivers[_listIndex].LicenseScanFile,
                 Date = _accrDrivers[_listIndex].CreationDate,
                 Type = PhotoFolders.Driver,
                 Target = PhotoType.License
             };
-            License = _photoRepository.LoadPhoto(driverFace);
+            License = _photoRepository.LoadPhoto(photo);
         }
 
         public string ButtonText
@@ -335,7 +336,7 @@ namespace Manager.VewModel
             }
         }
 
-        public System.Collections.Generic.List<string> DocumentTypes
+        public List<string> DocumentTypes
         {
             get { return _documentTypes; }
             set
@@ -355,7 +356,7 @@ namespace Manager.VewModel
             }
         }
 
-        public System.Collections.Generic.List<string> UserList
+        public List<string> UserList
         {
             get { return _userList; }
             set

@@ -22,7 +22,7 @@ namespace Manager.VewModel
         private int _dbTonnage;
         private int _tonnage;
 
-        private string _bdDoc;
+        private string _dbDoc;
         private int _doc;
 
         private string _dbDocNum;
@@ -70,15 +70,15 @@ namespace Manager.VewModel
         private async void LoadPhoto(int trailerId)
         {
             LoadingPhoto = true;
-            var d = await _dataSource.GetUserPhoto(trailerId, "atrailer").ContinueWith(t => t.IsFaulted ? null : t.Result);
-            if (d == null)
+            var photo = await _dataSource.GetUserPhoto(trailerId, "atrailer").ContinueWith(t => t.IsFaulted ? null : t.Result);
+            if (photo == null)
             {
                 LoadingPhoto = false;
                 return;
             }
             var rep = new PhotoRepository(ConfigurationManager.AppSettings["PhotoServer"]);
             rep.EndLoadPhoto += EndLoadPhoto;
-            rep.LoadDriverPhoto(d.Id);
+            rep.LoadDriverPhoto(photo.Id);
         }
 
         public bool LoadingPhoto
@@ -179,10 +179,10 @@ namespace Manager.VewModel
 
         public string DbDoc
         {
-            get { return _bdDoc; }
+            get { return _dbDoc; }
             set
             {
-                _bdDoc = value;
+                _dbDoc = value;
                 OnPropertyChanged();
             }
         }
@@ -254,8 +254,7 @@ namespace Manager.VewModel
             MessageBox.Show("Удалено", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
 
-        // ReSharper disable once InconsistentNaming
-        public void NewCocumentType(int selectedIndex)
+        public void NewDocumentType(int selectedIndex)
         {
             _currentDocType = selectedIndex + 1;
         }

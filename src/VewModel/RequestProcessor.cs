@@ -22,7 +22,7 @@ namespace Manager.VewModel
         private string _loadPlaceName;
         private string _unloadPlaceName;
         private List<Places> _places;
-        private List<RequestShippingDay> _requestShipping;
+        private List<RequestShippingDay> _shippingDays;
 
         public RequestProcessor(int num)
         {
@@ -32,11 +32,11 @@ namespace Manager.VewModel
 
         public async Task Load()
         {
-            _request = (await _dataSource.GetRequest(RequestNum));
-            var a = new List<int>() { _request.PlaceLoad, _request.PlaceUnload };
-            _places = (await _dataSource.GetPlacesByIdsAsync(a));
+            _request = await _dataSource.GetRequest(RequestNum);
+            var placeIds = new List<int>() { _request.PlaceLoad, _request.PlaceUnload };
+            _places = await _dataSource.GetPlacesByIdsAsync(placeIds);
             SetPositions();
-            ShippingDay = (await _dataSource.GetRequestShippingDay(_request.Id));
+            ShippingDay = await _dataSource.GetRequestShippingDay(_request.Id);
         }
 
         private void SetPositions()
@@ -52,10 +52,10 @@ namespace Manager.VewModel
 
         public List<RequestShippingDay> ShippingDay
         {
-            get { return _requestShipping; }
+            get { return _shippingDays; }
             set
             {
-                _requestShipping = value;
+                _shippingDays = value;
                 OnPropertyChanged();
             }
         }
@@ -126,21 +126,21 @@ namespace Manager.VewModel
 
         public void EditLoadPlace()
         {
-            var ln = new LoadPlaceEditor(_places.FirstOrDefault(x => x.Id == _request.PlaceLoad));
+            var editor = new LoadPlaceEditor(_places.FirstOrDefault(x => x.Id == _request.PlaceLoad));
 
-            if (ln.ShowDialog() != true) return;
+            if (editor.ShowDialog() != true) return;
 
-            _places[_places.IndexOf(_places.FirstOrDefault(x => x.Id == _request.PlaceLoad))] = ln.Place;
+            _places[_places.IndexOf(_places.FirstOrDefault(x => x.Id == _request.PlaceLoad))] = editor.Place;
             SetPositions();
         }
 
         public void EditUnLoadPlace()
         {
-            var ln = new LoadPlaceEditor(_places.FirstOrDefault(x => x.Id == _request.PlaceUnload));
+            var editor = new LoadPlaceEditor(_places.FirstOrDefault(x => x.Id == _request.PlaceUnload));
 
-            if (ln.ShowDialog() != true) return;
+            if (editor.ShowDialog() != true) return;
 
-            _places[_places.IndexOf(_places.FirstOrDefault(x => x.Id == _request.PlaceUnload))] = ln.Place;
+            _places[_places.IndexOf(_places.FirstOrDefault(x => x.Id == _request.PlaceUnload))] = editor.Place;
             SetPositions();
         }
     }

@@ -34,7 +34,7 @@ namespace Manager.View
 
         private void SelectNewDocumentType(object sender, SelectionChangedEventArgs e)
         {
-            _checkTrailer.NewCocumentType(DocTypeBox.SelectedIndex);
+            _checkTrailer.NewDocumentType(DocTypeBox.SelectedIndex);
         }
 
         private void PhotoClick(object sender, MouseButtonEventArgs e)

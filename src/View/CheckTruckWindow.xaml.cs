@@ -13,10 +13,10 @@ namespace Manager.View
     {
         private CheckTruck _checkTruck;
 
-        public CheckTruckWindow(AccreditationTruck track)
+        public CheckTruckWindow(AccreditationTruck truck)
         {
             InitializeComponent();
-            _checkTruck = new CheckTruck(track);
+            _checkTruck = new CheckTruck(truck);
             DataContext = _checkTruck;
         }
 
@@ -40,9 +40,7 @@ namespace Manager.View
 
         private void SelectDocumentType(object sender, SelectionChangedEventArgs e)
         {
-            {
-                _checkTruck.NewDocumentType(DocBox.SelectedIndex);
-            }
+            _checkTruck.NewDocumentType(DocBox.SelectedIndex);
         }
 
         private void Wait(object sender, RoutedEventArgs e)
