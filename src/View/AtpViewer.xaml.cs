@@ -36,7 +36,7 @@ namespace Manager.View
 		private ClientQuaratraRequisites _clientRequisites;
 		private List<string> _boxes;
 		private int _selectedBox;
-		private List<DiadocTable> _lisstDocsFull;
+		private List<DiadocTable> _listDocsFull;
 		private bool _loadBox;
 		private bool _sendVisibility;
 		private List<string> _agents;
@@ -51,7 +51,7 @@ namespace Manager.View
 		private string _fullClientName;
 		private string _legalAddress;
 		private string _factAddress;
-		private bool _addressesEquail;
+		private bool _addressesEqual;
 		private bool _factAddressVisible;
 		private string _bankRequisites;
 		private List<CommentItem> _commentsList;
@@ -79,7 +79,7 @@ namespace Manager.View
 			DataContext = this;
 			_loads = new Dictionary<int, LoadInfo>
 			{
-				{0, LoadPasport},
+				{0, LoadPassport},
 				{1, LoadDocs}
 			};
 			Boxes = DocumentClass.GetClassesList();
@@ -226,10 +226,10 @@ namespace Manager.View
 		/// </summary>
 		public List<DiadocTable> ListDocsFull
 		{
-			get { return _lisstDocsFull ?? new List<DiadocTable>(); }
+			get { return _listDocsFull ?? new List<DiadocTable>(); }
 			set
 			{
-				_lisstDocsFull = value;
+				_listDocsFull = value;
 				OnPropertyChanged();
 			}
 		}
@@ -274,19 +274,19 @@ namespace Manager.View
 			}
 			var boxId = _organizations.FirstOrDefault(x => x.Inn == _clientInn)?.BoxId;
 			_docs = await _diadoc.GetDocs(className, boxId);
-			var fls = await _diadoc.GetDocumentsFlows(_docs);
+			var flows = await _diadoc.GetDocumentsFlows(_docs);
 			int i = 0;
 			ListDocsFull = _docs.Select(doc => new
 				{
 					doc,
-					fl = fls.Documents.FirstOrDefault(x => x.DocumentId.MessageId == doc.MessageId)
+					flow = flows.Documents.FirstOrDefault(x => x.DocumentId.MessageId == doc.MessageId)
 				})
-				.Select(b => new DiadocTable
+				.Select(item => new DiadocTable
 				{
 					IsChecked = false,
-					Title = b.doc.Title,
-					Date = b.doc.SendTimestamp < DateTime.Parse("01.01.2000") ? "" : b.doc.SendTimestamp.ToString(),
-					Status = _diadoc.GetDocumentStatus(b.fl),
+					Title = item.doc.Title,
+					Date = item.doc.SendTimestamp < DateTime.Parse("01.01.2000") ? "" : item.doc.SendTimestamp.ToString(),
+					Status = _diadoc.GetDocumentStatus(item.flow),
 					Index = i++
 				}).ToList();
 			LoadBox = false;
@@ -296,7 +296,7 @@ namespace Manager.View
 		/// <summary>
 		/// загрузка данных по паспорту
 		/// </summary>
-		private async void LoadPasport()
+		private async void LoadPassport()
 		{
 			if (!ShowPassport)
 			{
@@ -335,7 +335,7 @@ namespace Manager.View
 			address.Append(", ");
 			address.Append(_clientRequisites.FactAddressHouse);
 			FactAddress = address.ToString();
-			AddressesEquail = LegalAddress.Equals(FactAddress);
+			AddressesEqual = LegalAddress.Equals(FactAddress);
 			StringBuilder requisites = new StringBuilder();
 			requisites.Append(_clientRequisites.BankName);
 			requisites.Append("\nБИК: ");
@@ -379,8 +379,8 @@ namespace Manager.View
 			OnPropertyChanged(nameof(DocsScan));
 			var invoice = await _dataSource.GetInvoiceOkep(_clientId);
 			InvoiceNum = invoice?.Number;
-			var con = await _dataSource.GetClientQuaratraContract(_clientId);
-			ContractNum = con?.Id.ToString();
+			var contract = await _dataSource.GetClientQuaratraContract(_clientId);
+			ContractNum = contract?.Id.ToString();
 		}
 
 		/// <summary>
@@ -494,12 +494,12 @@ namespace Manager.View
 		/// <summary>
 		/// признак того что фактический адрес совпадает с юридическим
 		/// </summary>
-		public bool AddressesEquail
+		public bool AddressesEqual
 		{
-			get { return _addressesEquail; }
+			get { return _addressesEqual; }
 			set
 			{
-				_addressesEquail = value;
+				_addressesEqual = value;
 				FactAddressVisible = !value;
 				OnPropertyChanged();
 			}
@@ -594,10 +594,10 @@ namespace Manager.View
 		/// <summary>
 		/// Событие загрузки окна
 		/// </summary>
-		private async void Laded(object sen, RoutedEventArgs e)
+		private async void AtpViewerLoaded(object sender, RoutedEventArgs e)
 		{
 			_diadoc = new DiadocConnector.Diadoc("YOUR_DIADOC_APP_KEY");
-			_diadoc.GetError += (sender, s) => MessageBox.Show(s, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+			_diadoc.GetError += (o, error) => MessageBox.Show(error, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
 			await _diadoc.Auth();
 			await Task.Run(() =>
 			{
@@ -648,12 +648,12 @@ namespace Manager.View
 				InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal)
 			};
 			if (dlg.ShowDialog() != true) return;
-			var win = new SendDocumentToDiadoc(_diadoc)
+			var sent = new SendDocumentToDiadoc(_diadoc)
 			{
 				FileToSend = dlg.FileName,
 				Agent = _organizations[SelectedAgent].Name
 			}.ShowDialog();
-			if (win.HasValue && win.Value)
+			if (sent == true)
 			{
 				LoadDocs();
 			}
@@ -697,14 +697,14 @@ namespace Manager.View
 		/// </summary>
 		private async void ClickDocument(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			DiadocTable diad = (DiadocTable) (sender as ListBox).SelectedItem;
-			if (diad == null)
+			var row = (DiadocTable) (sender as ListBox).SelectedItem;
+			if (row == null)
 			{
 				return;
 			}
-			var res = _diadoc.LoadContent(_docs[diad.Index]);
-			var fileName = Path.Combine(Path.GetTempPath(), Path.GetFileName(_docs[diad.Index].FileName));
-			File.WriteAllBytes(fileName, res);
+			var content = _diadoc.LoadContent(_docs[row.Index]);
+			var fileName = Path.Combine(Path.GetTempPath(), Path.GetFileName(_docs[row.Index].FileName));
+			File.WriteAllBytes(fileName, content);
 			var process = System.Diagnostics.Process.Start(fileName);
 			await Task.Run(() => process?.WaitForExit());
 			File.Delete(fileName);
@@ -719,7 +719,7 @@ namespace Manager.View
 			{
 				if (doc.IsChecked)
 				{
-					var res = _diadoc.LoadContent(_docs[doc.Index]);
+					var content = _diadoc.LoadContent(_docs[doc.Index]);
 					SaveFileDialog dlg = new SaveFileDialog
 					{
 						Title = "Сохранить документ",
@@ -727,7 +727,7 @@ namespace Manager.View
 					};
 					if (dlg.ShowDialog() == true)
 					{
-						File.WriteAllBytes(dlg.FileName, res);
+						File.WriteAllBytes(dlg.FileName, content);
 					}
 				}
 			}
@@ -746,7 +746,7 @@ namespace Manager.View
 		/// </summary>
 		private void ShowCommentCheckChange(object sender, RoutedEventArgs e)
 		{
-			LoadPasport();
+			LoadPassport();
 		}
 
 		/// <summary>

@@ -86,8 +86,7 @@ namespace Manager.View
 
         private void License_OnMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            var d = e.Delta;
-            License.Height = System.Math.Max(0, License.Height + d);
+            License.Height = System.Math.Max(0, License.Height + e.Delta);
         }
 
         private void ClickPhoto(object sender, MouseButtonEventArgs e)

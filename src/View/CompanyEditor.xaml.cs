@@ -10,10 +10,10 @@ namespace Manager.View
     /// </summary>
     public partial class CompanyEditor
     {
-        public CompanyEditor(UserEditor ue)
+        public CompanyEditor(UserEditor userEditor)
         {
             InitializeComponent();
-            DataContext = ue;
+            DataContext = userEditor;
         }
 
         private void OkClick(object sender, RoutedEventArgs e)

@@ -15,10 +15,10 @@ namespace Manager.View
         public ImageViewer(System.Drawing.Bitmap scan)
         {
             InitializeComponent();
-            ImageScan.Source = GetSourse(scan);
+            ImageScan.Source = GetSource(scan);
         }
 
-        private ImageSource GetSourse(System.Drawing.Bitmap bitmap)
+        private ImageSource GetSource(System.Drawing.Bitmap bitmap)
         {
             if (bitmap == null)
             {

@@ -287,32 +287,32 @@ namespace Manager.View
 
         private void LoadHourWheel(object sender, MouseWheelEventArgs e)
         {
-            var d = e.Delta > 0 ? 1 : -1;
-            StartLoad.Hour += d;
+            var step = e.Delta > 0 ? 1 : -1;
+            StartLoad.Hour += step;
 
             OnPropertyChanged("StartLoad");
         }
 
-        private void LoadMinute(object sender, MouseWheelEventArgs e)
+        private void LoadMinuteWheel(object sender, MouseWheelEventArgs e)
         {
-            var d = e.Delta > 0 ? 1 : -1;
-            StartLoad.Minute += d;
+            var step = e.Delta > 0 ? 1 : -1;
+            StartLoad.Minute += step;
 
             OnPropertyChanged("StartLoad");
         }
 
         private void StopLoadHourWheel(object sender, MouseWheelEventArgs e)
         {
-            var d = e.Delta > 0 ? 1 : -1;
-            StopLoad.Hour += d;
+            var step = e.Delta > 0 ? 1 : -1;
+            StopLoad.Hour += step;
 
             OnPropertyChanged("StopLoad");
         }
 
-        private void StopLoadMinuteWhel(object sender, MouseWheelEventArgs e)
+        private void StopLoadMinuteWheel(object sender, MouseWheelEventArgs e)
         {
-            var d = e.Delta > 0 ? 1 : -1;
-            StopLoad.Minute += d;
+            var step = e.Delta > 0 ? 1 : -1;
+            StopLoad.Minute += step;
 
             OnPropertyChanged("StopLoad");
         }
@@ -345,15 +345,15 @@ namespace Manager.View
                 };
 
             var marker = Properties.Resources.marker;
-            var i = new System.Drawing.Bitmap(marker);
+            var image = new System.Drawing.Bitmap(marker);
             _loadMarker = new Image
                 {
-                    Source = Converters.RatingConverter.ConvertBitmapToSourse(i),
+                    Source = Converters.RatingConverter.ConvertBitmapToSourse(image),
                     Width = 20,
                     Height = 30,
                     Margin = new Thickness(-10, -30, 0, 0)
                 };
-            i.Dispose();
+            image.Dispose();
             marker.Dispose();
             _loadMarker.MouseDown += (object obj, MouseButtonEventArgs args) =>
                 {

@@ -56,7 +56,6 @@ namespace Manager.View
 
         private void SearchBoxKeyUp(object sender, KeyEventArgs e)
         {
-            var k = e.Key;
         }
 
         private void SearchBoxKeyUp2(object sender, KeyEventArgs e)
@@ -108,8 +107,7 @@ namespace Manager.View
         private void MainWindowLoaded(object sender, RoutedEventArgs e)
         {
             IsEnabled = false;
-            var l = new Login();
-            l.ShowDialog();
+            new Login().ShowDialog();
             IsEnabled = true;
             _main.CheckUpdate(false);
         }
@@ -138,7 +136,7 @@ namespace Manager.View
             _main.LoadTrucks();
         }
 
-        private void SelectReqests(object sender, MouseButtonEventArgs e)
+        private void SelectRequests(object sender, MouseButtonEventArgs e)
         {
             if (_isShowRequests) return;
             _isShowRequests = true;
@@ -190,7 +188,7 @@ namespace Manager.View
             _main.ShowRequest((Model.TableModel)(lb.SelectedItem));
         }
 
-        private void AtpShowClic(object sender, MouseButtonEventArgs e)
+        private void AtpShowClick(object sender, MouseButtonEventArgs e)
         {
             var lb = sender as ListBox;
             if (lb?.SelectedItem == null) return;
@@ -207,14 +205,14 @@ namespace Manager.View
             _main.CloseAll();
         }
 
-        private void CheckShowClic(object sender, MouseButtonEventArgs e)
+        private void CheckShowClick(object sender, MouseButtonEventArgs e)
         {
             var lb = sender as ListBox;
             if (lb?.SelectedItem == null) return;
             _main.ShowCheck((Model.TableModel)(lb.SelectedItem));
         }
 
-        private void AccreditatuinClick(object sender, MouseButtonEventArgs e)
+        private void AccreditationClick(object sender, MouseButtonEventArgs e)
         {
             
         }
@@ -307,8 +305,7 @@ namespace Manager.View
 
         private void PhoneSettings(object sender, RoutedEventArgs e)
         {
-            var sp = new SoftPhoneProperty(App.SfPhone);
-            sp.ShowDialog();
+            new SoftPhoneProperty(App.SfPhone).ShowDialog();
         }
 
         private void Update(object sender, RoutedEventArgs e)
@@ -321,7 +318,7 @@ namespace Manager.View
             _main.ShowDocWindow();
         }
 
-        private void Refreshclick(object sender, RoutedEventArgs e)
+        private void RefreshClick(object sender, RoutedEventArgs e)
         {
             switch (MainTab.SelectedIndex)
             {

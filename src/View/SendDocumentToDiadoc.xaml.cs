@@ -149,7 +149,7 @@ namespace Manager.View
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        private void SelectCountrAgent(object sender, RoutedEventArgs e)
+        private void SelectCounterAgent(object sender, RoutedEventArgs e)
         {
             SelectAgents = true;
         }

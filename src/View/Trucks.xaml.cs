@@ -59,7 +59,7 @@ namespace Manager.View
         private void BuildTrack(TrackInfo track)
         {
             mapView.Markers.Clear();
-            var points = track.Locations.Select(l => new PointLatLng((double)l.Point.Latitude, (double)l.Point.Longitude)).ToList();
+            var points = track.Locations.Select(location => new PointLatLng(location.Point.Latitude, location.Point.Longitude)).ToList();
             var route = new GMapRoute(points);
             route.RegenerateShape(mapView);
             ((System.Windows.Shapes.Path)route.Shape).Stroke = new SolidColorBrush(Colors.Red);
