@@ -344,8 +344,7 @@ namespace Manager.View
                     _loadPos = Map.FromLatLngToLocal(LoadPosition);
                 };
 
-            var marker = Properties.Resources.marker;
-            var image = new System.Drawing.Bitmap(marker);
+            var image = Properties.Resources.marker;
             _loadMarker = new Image
                 {
                     Source = Converters.RatingConverter.ConvertBitmapToSourse(image),
@@ -354,7 +353,6 @@ namespace Manager.View
                     Margin = new Thickness(-10, -30, 0, 0)
                 };
             image.Dispose();
-            marker.Dispose();
             _loadMarker.MouseDown += (object obj, MouseButtonEventArgs args) =>
                 {
                     _loadMarkerPress = true;

@@ -24,12 +24,11 @@ namespace Manager.View
             DataContext = _processor;
             _processor.PropertyChanged += ProcessorOnPropertyChanged;
             _funcDictionary = new Dictionary<string, PropertyValue>{{"LoadPosition", SetLoadPosition},{"UnloadPosition",SetUnloadPosition}};
-            var marker = Properties.Resources.marker;
-            var image = new System.Drawing.Bitmap(marker);
-            _unloadMarker = new Image{Source=RatingConverter.ConvertBitmapToSourse(image),Width = 20,Height = 30,Margin = new Thickness(-10,-30,0,0)};
-            _loadMarker = new Image { Source = RatingConverter.ConvertBitmapToSourse(image), Width = 20, Height = 30, Margin = new Thickness(-10, -30, 0, 0) };
+            var image = Properties.Resources.marker;
+            var source = RatingConverter.ConvertBitmapToSourse(image);
+            _unloadMarker = new Image{Source=source,Width = 20,Height = 30,Margin = new Thickness(-10,-30,0,0)};
+            _loadMarker = new Image { Source = source, Width = 20, Height = 30, Margin = new Thickness(-10, -30, 0, 0) };
             image.Dispose();
-            marker.Dispose();
         }
         private void ProcessorOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs propertyChangedEventArgs)
         {
